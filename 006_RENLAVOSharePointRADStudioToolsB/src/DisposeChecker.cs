@@ -1,0 +1,63 @@
+using System.Diagnostics;
+using System.Windows.Forms;
+
+namespace RENLAVO.SharePoint.RADStudio.Tools.BAL
+{
+        public class DisposeChecker
+        {
+                #region "Properties"
+                private string _xmlPath = string.Empty;
+
+                public string XMLPath
+                {
+                        get { return _xmlPath; }
+                        set { _xmlPath = value; }
+                }
+
+                private bool _generateXML = false;
+
+                public bool GenerateXML
+                {
+                        get { return _generateXML; }
+                        set { _generateXML = value; }
+                }
+
+                private bool _debugMode = false;
+
+                public bool DebugMode
+                {
+                        get { return _debugMode; }
+                        set { _debugMode = value; }
+                }
+
+                private string _path = string.Empty;
+
+                public string Path
+                {
+                        get { return _path; }
+                        set { _path = value; }
+                }
+                #endregion
+                public string Run()
+                {
+                        string debug = string.Empty;
+                        if (DebugMode) debug = "-debug";
+
+                        string xml = string.Empty;
+                        // XMLPath is only read when GenerateXML is true.
+                        if (GenerateXML) xml = string.Format("-xml \"{0}\"", _xmlPath);
+
+                        Process ps = new Process();
+                        // The analyzer is found relative to the application's startup folder, so
+                        // it must ship in an SPDisposeChecker subfolder there.
+                        ps.StartInfo.FileName = string.Format("{0}\\SPDisposeChecker\\SPDisposeCheck.exe", Application.StartupPath);
+                        // The target path is quoted so that a path with spaces reaches the
+                        // analyzer as one argument.
+                        ps.StartInfo.Arguments = string.Format("\"{0}\" {1} {2} >> d:\\temp\\test.txt", Path, debug, xml);
+                        // Run does not wait for the analyzer to exit.
+                        ps.Start();
+
+                        return string.Empty;
+                }
+        }
+}
