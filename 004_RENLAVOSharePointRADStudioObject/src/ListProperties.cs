@@ -215,6 +215,9 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
 
         private bool RoleAssignmentContainsPrincipal(SPPrincipal principal)
         {
+            // An inherited assignment does not count: UpdateRoleAssignment breaks inheritance
+            // without copying, which drops it.
+            if (!_currentList.HasUniqueRoleAssignments) return false;
             foreach (SPRoleAssignment roleAssignment in _currentList.RoleAssignments)
             {
                 // A null principal, or an assignment without a member, never counts as a match.
@@ -331,12 +334,14 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
                 else
                 {
                     FieldProperties childField = null;
-                    // Lookup fields are never created here, because they need a target list id;
-                    // CreateChildField covers them. Creation failures return null, and that field
+                    // Lookup fields need a target list id, so CreateChildField makes them on the list
+                    // of the same title in this site. Creation failures return null, and that field
                     // is then skipped.
                     if (field.Type != SPFieldType.Lookup)
                         childField = CreateField(field.InternalName, field.Type, field.Required, field.AllowMultipleValues,
                             field.TypeAsString, field.FieldTypeName);
+                    else
+                        childField = CreateChildField(field.InternalName, field.Type, _currentList.ParentWeb.Lists[field.LookupListTitle].ID, field.Required);
                     if (childField != null)
                         childField.Update(field);
                 }

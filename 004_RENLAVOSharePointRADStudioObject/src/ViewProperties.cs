@@ -134,6 +134,7 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
 
             // Update View properties
             UpdateProperties(properties);
+            UpdateViewFields(properties);
 
             Log.WriteElementUpgraded("View");
         }

@@ -362,10 +362,12 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
 
         /// <summary>
         /// Compares principals by reference, so this only finds a match when the assignment's
-        /// member and the given principal are the same object.
+        /// member and the given principal are the same object. An inherited assignment does not
+        /// count: UpdateRoleAssignment breaks inheritance without copying, which drops it.
         /// </summary>
         private bool RoleAssignmentContainsPrincipal(SPPrincipal principal)
         {
+            if (!_currentWeb.HasUniqueRoleAssignments) return false;
             foreach (SPRoleAssignment ra in _currentWeb.RoleAssignments)
             {
                 if (ra.Member == principal)

@@ -49,15 +49,21 @@ namespace RENLAVO.SharePoint.RADStudio.Tools.BAL
 
                         Process ps = new Process();
                         // The analyzer is found relative to the application's startup folder, so
-                        // it must ship in an SPDisposeChecker subfolder there.
-                        ps.StartInfo.FileName = string.Format("{0}\\SPDisposeChecker\\SPDisposeCheck.exe", Application.StartupPath);
+                        // it must ship in an SPDisposeChecker subfolder there. Path.Combine keeps
+                        // the path valid under Mono, where a backslash is not a separator.
+                        ps.StartInfo.FileName = System.IO.Path.Combine(Application.StartupPath, "SPDisposeChecker", "SPDisposeCheck.exe");
                         // The target path is quoted so that a path with spaces reaches the
                         // analyzer as one argument.
-                        ps.StartInfo.Arguments = string.Format("\"{0}\" {1} {2} >> d:\\temp\\test.txt", Path, debug, xml);
-                        // Run does not wait for the analyzer to exit.
+                        ps.StartInfo.Arguments = string.Format("\"{0}\" {1} {2}", Path, debug, xml);
+                        // Run waits for the analyzer to exit and returns what it wrote to its
+                        // standard output: its findings.
+                        ps.StartInfo.UseShellExecute = false;
+                        ps.StartInfo.RedirectStandardOutput = true;
                         ps.Start();
+                        string output = ps.StandardOutput.ReadToEnd();
+                        ps.WaitForExit();
 
-                        return string.Empty;
+                        return output;
                 }
         }
 }

@@ -101,6 +101,7 @@ namespace RENLAVO.SharePoint.RADStudio.Tools.Controls
             this.llOutputOptionsSelectXMLPath.TabIndex = 5;
             this.llOutputOptionsSelectXMLPath.TabStop = true;
             this.llOutputOptionsSelectXMLPath.Text = "Select...";
+            this.llOutputOptionsSelectXMLPath.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.llOutputOptionsSelectXMLPath_LinkClicked);
             // 
             // cbAssembliesLoopInDirectory
             // 

@@ -20,6 +20,25 @@ namespace RENLAVO.SharePoint.RADStudio.Tools.Controls
             dc.Path = tbAssembliesPath.Text;
             dc.XMLPath = tbOutputOptionsXMLPath.Text;
             tbOutputResults.Text = dc.Run();
+            // The written XML file is opened with the system's program for it. Mono does not hand a
+            // document to the desktop's opener itself, so on Linux xdg-open is started instead.
+            if (dc.GenerateXML && cbOpenXMLAfterCheck.Checked && System.IO.File.Exists(dc.XMLPath))
+            {
+                System.Diagnostics.ProcessStartInfo open = new System.Diagnostics.ProcessStartInfo(dc.XMLPath) { UseShellExecute = true };
+                if (Environment.OSVersion.Platform == PlatformID.Unix)
+                {
+                    open = new System.Diagnostics.ProcessStartInfo("xdg-open", string.Format("\"{0}\"", dc.XMLPath)) { UseShellExecute = false };
+                }
+                try
+                {
+                    System.Diagnostics.Process.Start(open);
+                }
+                catch (System.ComponentModel.Win32Exception ex)
+                {
+                    // No program is set up to open XML files here (on Linux: xdg-utils not installed).
+                    MessageBox.Show(string.Format("No program could open {0}: {1}", dc.XMLPath, ex.Message), "Open XML output file");
+                }
+            }
         }
 
         private void llAssembliesSelectPath_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
@@ -58,6 +77,20 @@ namespace RENLAVO.SharePoint.RADStudio.Tools.Controls
             if (ofd.ShowDialog() == DialogResult.OK)
             {
                 tbAssembliesPath.Text = ofd.FileName;                       
+            }
+        }
+
+        private void llOutputOptionsSelectXMLPath_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        {
+            // The XML file is written by the check, so it need not exist yet.
+            ofd.CheckFileExists = false;
+            ofd.InitialDirectory = Application.StartupPath;
+            ofd.Filter = "XML files (*.xml)|*.xml|All files (*.*)|*.*";
+            ofd.Title = "XML output file";
+
+            if (ofd.ShowDialog() == DialogResult.OK)
+            {
+                tbOutputOptionsXMLPath.Text = ofd.FileName;
             }
         }
 
