@@ -82,9 +82,9 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
                         // A source user with no matching login among the destination's site users
                         // makes this lookup or the add fail; the empty catch skips that user and
                         // continues with the rest.
-                        SPUser destinationSiteGroupUser = destinationWeb.SiteUsers[user.LoginName];
                         try
                         {
+                            SPUser destinationSiteGroupUser = destinationWeb.SiteUsers[user.LoginName];
                             destinationSiteGroup.AddUser(destinationSiteGroupUser);
                             destinationSiteGroup.Update();
                         }
