@@ -39,10 +39,16 @@ namespace RENLAVO.SharePoint.RADStudio
             child.Show();
         }
 
-        protected override void OnLoad(EventArgs e)
+        /// <summary>
+        /// Side by side at their own (font-scaled) sizes once shown: Mono lays out only visible
+        /// children, and tiling would cut both screens.
+        /// </summary>
+        protected override void OnShown(EventArgs e)
         {
-            base.OnLoad(e);
-            LayoutMdi(MdiLayout.TileVertical);
+            base.OnShown(e);
+            MdiChildren[0].Location = new System.Drawing.Point(0, 0);
+            MdiChildren[1].Location = new System.Drawing.Point(MdiChildren[0].Right, 0);
+            Width = MdiChildren[1].Right + Width - ClientSize.Width + 4;
         }
 
         protected override void OnFormClosed(FormClosedEventArgs e)

@@ -60,7 +60,7 @@ namespace RENLAVO.SharePoint.RADStudio.Common.Controls
             if (ShowLists)
             {
                 foreach (SPList list in web.Lists)
-                    AddNode(node.Nodes, new NodeTag(NodeTag.NodeType.List, siteUrl, web.Url, list.DefaultViewUrl, list.Title));
+                    AddNode(node.Nodes, new NodeTag(NodeTag.NodeType.List, siteUrl, web.Url, new Uri(new Uri(siteUrl), list.DefaultViewUrl).ToString(), list.Title));
             }
         }
 

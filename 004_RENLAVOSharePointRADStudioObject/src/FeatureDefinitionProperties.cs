@@ -33,9 +33,18 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
     public SPObjectStatus Status = SPObjectStatus.Disabled;
     public string TypeName = string.Empty;
     /// <summary>
-    /// Stays null until Load runs.
+    /// Stays null until Load runs. The XML serializer cannot write a Version (its parts are
+    /// read-only), so the file carries it as text through VersionText.
     /// </summary>
+    [System.Xml.Serialization.XmlIgnore]
     public Version Version = null;
+
+    [System.Xml.Serialization.XmlElement("Version")]
+    public string VersionText
+    {
+      get { return Version == null ? null : Version.ToString(); }
+      set { Version = value == null ? null : new Version(value); }
+    }
 
     private SPFeatureDefinition _currentFeature = null;
 

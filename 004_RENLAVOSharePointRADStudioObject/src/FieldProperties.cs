@@ -238,9 +238,8 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
                 lookupField.LookupList = LookupListName(properties.LookupListTitle);
               else
                 lookupField.LookupList = _currentField.ParentList.ParentWeb.Lists[LookupListName(properties.LookupListTitle)].ID.ToString();
-
-              lookupField.LookupField = properties.LookupField;
             }
+            if (lookupField.LookupField != properties.LookupField) lookupField.LookupField = properties.LookupField;
           }
           catch (Exception ex)
           {

@@ -73,12 +73,9 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
             LoadChildElements(view);
         }
         
-        /// <summary>
-        /// Aggregations is never read here, so a loaded copy always carries an empty string for it
-        /// and writes that over the target.
-        /// </summary>
         public void LoadProperties(SPView view)
         {
+            Aggregations = view.Aggregations;
             AggregationsStatus = view.AggregationsStatus;      
             ContentTypeId = view.ContentTypeId;
             DefaultView = view.DefaultView;

@@ -229,9 +229,7 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
 
             foreach (WebProperties childWebProperties in properties.Webs)
             {
-                // The lookup compares the source web's Name with each target subweb's Title, so a
-                // subweb whose title differs from its URL name is not found and CreateWeb is
-                // attempted instead.
+                // Subwebs are matched by Name, the URL that CreateWeb would use for a missing one.
                 WebProperties webChildWebProperties = GetWebProperties(childWebProperties.Name);
                 if (webChildWebProperties != null)
                 {
@@ -1039,14 +1037,13 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
         /// <summary>
         /// Gets WebProperties
         /// </summary>
-        /// <param name="webTitle">Web Title</param>
+        /// <param name="webName">Web Name</param>
         /// <returns>WebProperties</returns>
-        private WebProperties GetWebProperties(string webTitle)
+        private WebProperties GetWebProperties(string webName)
         {
-            // Compares each subweb's Title with the argument, which callers pass a web Name.
             foreach (WebProperties webProperties in Webs)
             {
-                if (webProperties.Title.ToLower() == webTitle.ToLower()) return webProperties;
+                if (webProperties.Name.ToLower() == webName.ToLower()) return webProperties;
             }
             return null;
         }
