@@ -20,29 +20,39 @@ namespace Studio.Tests
         private const string SourceUrl = "http://localhost/sites/source";
         private const string TargetUrl = "http://localhost/sites/target";
 
-        // Editors is mapped and holds ann (also at the target) and ben (not at the target); Guests is
-        // not mapped. Notes inherits at the source but not at the target; Drafts has its own
-        // assignments at the source, with a level (Review) the target lacks.
+        // Editors holds ann (also at the target) and ben (not at the target); Guests has a level
+        // (Publish) the target lacks; Admins holds an administrator level only. Notes inherits at the
+        // source but not at the target; Drafts has its own assignments at the source, with a level
+        // (Review) the target lacks. The subsites sub inherit, and so does the list in the target's.
         private const string SmallFarm = @"<farm>
   <site url='http://localhost/sites/source'>
     <user login='ann' /><user login='ben' />
     <group name='Editors'><member login='ann' /><member login='ben' /></group>
     <group name='Guests'><member login='ann' /></group>
+    <group name='Admins'><member login='ann' /></group>
     <web title='Source'>
+      <roleDefinition name='Full' type='Administrator' permissions='FullMask' />
       <roleDefinition name='Edit' permissions='EditListItems' />
       <roleDefinition name='Review' permissions='ApproveItems' />
+      <roleDefinition name='Publish' permissions='EditListItems, ApproveItems' />
+      <roleAssignment member='Admins' roles='Full' />
       <roleAssignment member='Editors' roles='Edit' />
-      <roleAssignment member='Guests' roles='Edit' />
+      <roleAssignment member='Guests' roles='Publish' />
       <list title='Notes' url='Lists/Notes' />
       <list title='Drafts' url='Lists/Drafts' unique='true'><roleAssignment member='Editors' roles='Review' /></list>
+      <web name='sub' title='Sub' />
     </web>
   </site>
   <site url='http://localhost/sites/target'>
     <user login='ann' />
+    <group name='Readers'><member login='ann' /></group>
     <web title='Target'>
+      <roleDefinition name='Full' type='Administrator' permissions='FullMask' />
       <roleDefinition name='Edit' permissions='EditListItems' />
+      <roleAssignment member='Readers' roles='Edit' />
       <list title='Notes' url='Lists/Notes' unique='true' />
       <list title='Drafts' url='Lists/Drafts' />
+      <web name='sub' title='Sub'><list title='Notes' url='Lists/Notes' /></web>
     </web>
   </site>
 </farm>";
@@ -95,15 +105,17 @@ namespace Studio.Tests
         }
 
         [Fact]
-        public void UnmappedMembersAndUsersMissingAtTheDestinationAreSkipped()
+        public void UnmappedMembersUsersMissingAtTheDestinationAndAdministratorLevelsAreSkipped()
         {
             TestFarm.Load(SmallFarm);
 
-            new SecurityManager().CopySecurity(SourceUrl, TargetUrl, new Dictionary<string, string> { { "editors", "Writers" } });
+            new SecurityManager().CopySecurity(SourceUrl, TargetUrl, new Dictionary<string, string> { { "editors", "Writers" }, { "admins", "Bosses" } });
 
             SPWeb target = new SPSite(TargetUrl).OpenWeb();
             Assert.Equal(new[] { "ann" }, target.SiteGroups["Writers"].Users.Cast<SPUser>().Select(u => u.LoginName));
             Assert.Throws<ArgumentException>(() => target.SiteGroups["Guests"]);
+            // Bosses gets its members but no assignment, as its only level is an administrator's.
+            Assert.Equal(new[] { "ann" }, target.SiteGroups["Bosses"].Users.Cast<SPUser>().Select(u => u.LoginName));
             Assert.Equal(new[] { "Writers:Edit" }, Assignments(target.RoleAssignments));
         }
 
@@ -112,14 +124,29 @@ namespace Studio.Tests
         {
             TestFarm.Load(SmallFarm);
 
-            new SecurityManager().CopySecurity(SourceUrl, TargetUrl, new Dictionary<string, string> { { "editors", "Writers" } });
+            new SecurityManager().CopySecurity(SourceUrl, TargetUrl, new Dictionary<string, string> { { "editors", "Writers" }, { "guests", "Visitors" } });
 
             SPWeb target = new SPSite(TargetUrl).OpenWeb();
+            Assert.Equal(new[] { "Writers:Edit", "Visitors:Publish" }, Assignments(target.RoleAssignments));
+            Assert.Equal(SPBasePermissions.EditListItems | SPBasePermissions.ApproveItems, target.RoleDefinitions["Publish"].BasePermissions);
             Assert.False(target.Lists["Notes"].HasUniqueRoleAssignments);
             SPList drafts = target.Lists["Drafts"];
             Assert.True(drafts.HasUniqueRoleAssignments);
             Assert.Equal(new[] { "Writers:Review" }, Assignments(drafts.RoleAssignments));
             Assert.Equal(SPBasePermissions.ApproveItems, target.RoleDefinitions["Review"].BasePermissions);
+        }
+
+        [Fact]
+        public void CopyingASiteThatInheritsLeavesTheDestinationInheritingAndItsParentUntouched()
+        {
+            TestFarm.Load(SmallFarm);
+
+            new SecurityManager().CopySecurity(SourceUrl + "/sub", TargetUrl + "/sub", new Dictionary<string, string> { { "editors", "Writers" } });
+
+            SPWeb target = new SPSite(TargetUrl).OpenWeb();
+            Assert.False(target.Webs["sub"].HasUniqueRoleAssignments);
+            Assert.Equal(new[] { "Readers:Edit" }, Assignments(target.RoleAssignments));
+            Assert.Equal(new[] { "ann" }, target.SiteGroups["Writers"].Users.Cast<SPUser>().Select(u => u.LoginName));
         }
 
         [Fact]

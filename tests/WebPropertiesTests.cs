@@ -10,7 +10,8 @@ using Xunit;
 namespace Studio.Tests
 {
     // Job 5: a site's structure snapshotted with new WebProperties(web) and applied to another site
-    // with Update, on the farm of SiteStructureFarm.xml (a source, an empty target and an old target).
+    // with Update, on the farm of SiteStructureFarm.xml (a source, an empty target and an old target
+    // whose URL has a capital letter).
     public class WebPropertiesTests
     {
         internal const string Source = "http://localhost/sites/src";
@@ -60,10 +61,12 @@ namespace Studio.Tests
             Assert.Equal("Code LinkTitle", Join(View(projects, "By Code").ViewFields.Cast<string>()));
             Assert.Equal("50 On", View(projects, "By Code").RowLimit + " " + View(projects, "By Code").Aggregations);
             Assert.Equal("Owners Auditors", Join(projects.RoleAssignments.Select(a => a.MemberGroupName)));
-            Assert.Equal("Read", Bindings(projects.RoleAssignments, "Auditors"));
+            Assert.Equal("Read Design", Bindings(projects.RoleAssignments, "Auditors"));
             Assert.Equal("Receivers.Added Receivers.Updated", Join(projects.EventReceivers.Select(r => r.Class)));
 
             ListProperties tasks = List(web, "Tasks");
+            // Tasks and the subsite team inherit at the source, so they inherit here too.
+            Assert.False(tasks.HasUniqueRoleAssignments);
             Assert.Equal("Mine", tasks.DefaultView.Title);
             Assert.Equal(SPFieldType.User, tasks.Fields.Single(f => f.InternalName == "AssignedTo").Type);
             FieldProperties projectCode = tasks.Fields.Single(f => f.InternalName == "ProjectCode");
@@ -80,6 +83,7 @@ namespace Studio.Tests
             }
 
             Assert.Equal("team hr", Join(web.Webs.Select(w => w.Name)));
+            Assert.False(web.Webs[0].HasUniqueRoleAssignments);
             Assert.Equal("Notes", Join(web.Webs[0].Lists.Select(l => l.Title)));
             Assert.Equal("HR Edit", Bindings(web.Webs[1].RoleAssignments, "Members"));
             // The source's "Lists" heading only holds nodes of lists this run created, so it goes.
@@ -95,22 +99,26 @@ namespace Studio.Tests
         {
             SPWeb target = Web("http://localhost/sites/old");
             Guid projects = target.Lists["Projects"].ID, jobs = target.Lists["Jobs"].ID, hr = target.Webs["hr"].ID;
+            // The source's Project Code looks up Projects.Code; Jobs' own looks up Jobs.Title.
             new WebProperties(target).Update(new WebProperties(Web(Source)));
 
             // Projects (at Lists/Projs) is found by its title, Jobs by its folder Lists/Tasks.
             Assert.Equal("Projects Tasks Pages", Join(target.Lists.Cast<SPList>().Select(l => l.Title)));
             Assert.Equal(projects, target.Lists["Projects"].ID);
             Assert.Equal(jobs, target.Lists["Tasks"].ID);
+            SPFieldLookup projectCode = (SPFieldLookup)target.Lists["Tasks"].Fields["ProjectCode"];
+            Assert.Equal(projects + ".Code", projectCode.LookupList + "." + projectCode.LookupField);
             // The subsite hr, titled People, is the source's hr (Human Resources).
             Assert.Equal("Human Resources Team", Join(target.Webs.Cast<SPWeb>().Select(w => w.Title)));
             Assert.Equal(hr, target.Webs["hr"].ID);
 
-            // "All lists" has the URL of the source's "Lists" once {Web} is this site, so it takes its
-            // place; the nodes the source has then follow in its order, after the target's own.
+            // "All lists" has the URL of the source's "Lists" once {Web} is this site (letter case
+            // aside), so it takes its place; the nodes the source has then follow in its order, after
+            // the target's own.
             SPNavigationNode[] nodes = target.Navigation.QuickLaunch.Cast<SPNavigationNode>().ToArray();
             Assert.Equal("Old Lists Links", Join(nodes.Select(n => n.Title)));
             SPNavigationNode lists = nodes[1];
-            Assert.Equal("/sites/old/_layouts/viewlsts.aspx?BaseType=0", lists.Url);
+            Assert.Equal("/sites/Old/_layouts/viewlsts.aspx?BaseType=0", lists.Url);
             Assert.Equal("Projects Tasks", Join(lists.Children.Cast<SPNavigationNode>().Select(n => n.Title)));
         }
 
@@ -130,6 +138,35 @@ namespace Studio.Tests
             Assert.DoesNotContain(source.Groups, g => g.Name == "Auditors");
             Assert.Contains(target.SiteGroups.Cast<SPGroup>(), g => g.Name == "Auditors");
             Assert.Equal("Read", Bindings(List(web, "Projects").RoleAssignments, "Auditors"));
+        }
+
+        [Fact]
+        public void Update_AppliedTwice_AddsNoFieldOrEventReceiverAgain()
+        {
+            SPWeb target = Web("http://localhost/sites/empty");
+            new WebProperties(target).Update(new WebProperties(Web(Source)));
+            new WebProperties(target).Update(new WebProperties(Web(Source)));
+
+            WebProperties web = new WebProperties(target);
+            // The site column Owner is titled Project Owner.
+            Assert.Equal("Title Code Owner", Join(web.Fields.Select(f => f.InternalName)));
+            Assert.Equal("Receivers.Added Receivers.Updated", Join(List(web, "Projects").EventReceivers.Select(r => r.Class)));
+        }
+
+        [Fact]
+        public void Update_FromARootSite_PutsItsLinksUnderTheTargetSite()
+        {
+            TestFarm.Load(@"<farm>
+  <site url='http://localhost'><web title='Root'><quickLaunch><node title='Docs' url='/Docs/Forms/AllItems.aspx' /></quickLaunch></web></site>
+  <site url='http://localhost/sites/other'><web title='Other' /></site>
+</farm>");
+            SPWeb root = Web("http://localhost");
+            WebProperties snapshot = new WebProperties(root);
+            new WebProperties(Web("http://localhost/sites/other")).Update(snapshot);
+            new WebProperties(root).Update(snapshot);
+
+            Assert.Equal("/sites/other/Docs/Forms/AllItems.aspx", Join(Web("http://localhost/sites/other").Navigation.QuickLaunch.Cast<SPNavigationNode>().Select(n => n.Url)));
+            Assert.Equal("/Docs/Forms/AllItems.aspx", Join(root.Navigation.QuickLaunch.Cast<SPNavigationNode>().Select(n => n.Url)));
         }
 
         internal static string Join(IEnumerable<string> items)

@@ -129,27 +129,24 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
         {
             Log.WriteElementCreating("Field");
             FieldProperties result = null;
-            // The web from ParentWeb is disposed when this block ends.
-            using (SPWeb web = _currentContentType.ParentWeb)
+            // The parent web belongs to the caller, so it stays open.
+            SPWeb web = _currentContentType.ParentWeb;
+            try
             {
-                try
-                {
-                    // Looked up by display name on the parent web; if no column has that name the
-                    // exception is logged and null is returned.
-                    SPField field = web.Fields[displayName];
-                    // The link is added to the in-memory FieldLinks only; nothing here calls
-                    // Update on the content type.
-                    _currentContentType.FieldLinks.Add(new SPFieldLink(field));
-                    result = new FieldProperties(field);
-                    Fields.Add(result);
-                }
-                catch (Exception ex)
-                {
-                    Log.WriteException(ex, "Field cannot be created", string.Format("displayName = {0}, type = {1}, required = {2}", displayName, type, required));
-                }
+                // Looked up by display name on the parent web; if no column has that name the
+                // exception is logged and null is returned.
+                SPField field = web.Fields[displayName];
+                // The link is added to the in-memory FieldLinks only; nothing here calls
+                // Update on the content type.
+                _currentContentType.FieldLinks.Add(new SPFieldLink(field));
+                result = new FieldProperties(field);
+                Fields.Add(result);
+                Log.WriteElementCreated("Field");
             }
-            // Logged as created even when the catch block ran and the result is null.
-            Log.WriteElementCreated("Field");
+            catch (Exception ex)
+            {
+                Log.WriteException(ex, "Field cannot be created", string.Format("displayName = {0}, type = {1}, required = {2}", displayName, type, required));
+            }
             return result;
         }
 

@@ -92,9 +92,8 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
         if (!propertyInfo.CanRead || !propertyInfo.CanWrite) continue; // not both readable and writable
         if (SPFieldCommonProperties.Contains(propertyInfo.Name)) continue; // common properties, not display
 
-        // This tests the Type object itself, not the property's type, so the result depends on
-        // whether System.Type implements ISerializable.
-        if (!(propertyInfo.PropertyType is ISerializable)) continue;
+        // Only values of serializable types are kept.
+        if (!propertyInfo.PropertyType.IsSerializable) continue;
 
 
         SpecificProperties.Add(new SpecificProperty(propertyInfo.Name, field.GetProperty(propertyInfo.Name)));
@@ -102,7 +101,7 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
       foreach (FieldInfo fieldInfo in ((System.Object)field).GetType().GetFields())
       {
         if (SPFieldCommonProperties.Contains(fieldInfo.Name)) continue;
-        if (!(fieldInfo.FieldType is ISerializable)) continue;
+        if (!fieldInfo.FieldType.IsSerializable) continue;
 
         SpecificProperties.Add(new SpecificProperty(fieldInfo.Name, field.GetProperty(fieldInfo.Name)));
       }
@@ -119,6 +118,7 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
       {
         foreach (SpecificProperty property in properties.SpecificProperties)
           _currentField.SetCustomProperty(property.PropertyName, property.Value);
+        _currentField.Update();
       }
       catch (Exception ex)
       {
@@ -230,11 +230,9 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
             var lookupField = ((SPFieldLookup)_currentField);
             if (LookupListName(lookupField.LookupList) != properties.LookupListTitle)
             {
-              // When LookupListName returns its input unchanged, the title is either one of the
-              // keywords Docs/Self/UserInfo or not a resolvable GUID. In that case the value is
-              // assigned directly; otherwise the list is looked up by title in the parent web and
-              // its ID is used.
-              if (properties.LookupListTitle == LookupListName(properties.LookupListTitle))
+              // The keywords Docs/Self/UserInfo are assigned directly; any other title is looked
+              // up in the parent web and that list's ID is used.
+              if (new[] { "Docs", "Self", "UserInfo" }.Contains(LookupListName(properties.LookupListTitle)))
                 lookupField.LookupList = LookupListName(properties.LookupListTitle);
               else
                 lookupField.LookupList = _currentField.ParentList.ParentWeb.Lists[LookupListName(properties.LookupListTitle)].ID.ToString();

@@ -186,9 +186,11 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
             Log.WriteElementUpgrading("Event Receivers");
             foreach (EventReceiverProperties item in properties.EventReceivers)
             {
-                // Receivers are matched by Id and are only ever added. Existing receivers are
-                // neither changed nor removed, and the result of CreateEventReceiver is discarded.
-                if (!_currentList.EventReceivers.EventReceiverDefinitionExist(item.Id))
+                // Receivers are matched by Id, or by type, assembly and class, since one added
+                // from another list gets a new Id. They are only ever added. Existing receivers
+                // are neither changed nor removed, and the result of CreateEventReceiver is discarded.
+                if (!_currentList.EventReceivers.EventReceiverDefinitionExist(item.Id)
+                    && !EventReceivers.Exists(r => r.Type == item.Type && r.Assembly == item.Assembly && r.Class == item.Class))
                 {
                     // create a new item as it does not exists
                     EventReceiverProperties eventReciver = CreateEventReceiver(item);
@@ -200,16 +202,19 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
         private void UpdateRoleAssignments(ListProperties properties)
         {
             Log.WriteElementUpgrading("Role assignments");
-            foreach (RoleAssignmentProperties roleAssignment in properties.RoleAssignments)
-            {
-                // GetGroup creates a missing site group, so every described group exists
-                // afterwards. The group is updated if it already holds an assignment on the list,
-                // and created otherwise.
-                if (RoleAssignmentContainsPrincipal(GetGroup(roleAssignment.MemberGroupName)))
-                    UpdateRoleAssignment(roleAssignment.MemberGroupName, roleAssignment.RoleDefinitionBindings);
-                else
-                    CreateRoleAssignment(roleAssignment.MemberGroupName, roleAssignment.RoleDefinitionBindings);
-            }
+            // A list that inherits carries its parent's assignments, which the list here then
+            // inherits as well (UpdateProperties made it inherit).
+            if (properties.HasUniqueRoleAssignments)
+                foreach (RoleAssignmentProperties roleAssignment in properties.RoleAssignments)
+                {
+                    // GetGroup creates a missing site group, so every described group exists
+                    // afterwards. The group is updated if it already holds an assignment on the list,
+                    // and created otherwise.
+                    if (RoleAssignmentContainsPrincipal(GetGroup(roleAssignment.MemberGroupName)))
+                        UpdateRoleAssignment(roleAssignment.MemberGroupName, roleAssignment.RoleDefinitionBindings);
+                    else
+                        CreateRoleAssignment(roleAssignment.MemberGroupName, roleAssignment.RoleDefinitionBindings);
+                }
             Log.WriteElementUpgraded("Role assignments");
         }
 
@@ -289,10 +294,11 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
                 // Guest-type definitions are skipped and never bound.
                 if (roleDefinition.Type != SPRoleType.Guest)
                 {
-                    // The definition is resolved twice, once for the check and once for the add.
-                    // Both calls follow the same name-then-permissions fallback.
-                    if (!roleAssignment.RoleDefinitionBindings.Contains(GetRoleDefinition(roleDefinition.Name, roleDefinition.BasePermissions)))
-                        roleAssignment.RoleDefinitionBindings.Add(GetRoleDefinition(roleDefinition.Name, roleDefinition.BasePermissions));
+                    // Resolved by name, then by permissions; a definition that matches neither is
+                    // left out.
+                    SPRoleDefinition definition = GetRoleDefinition(roleDefinition.Name, roleDefinition.BasePermissions);
+                    if (definition != null && !roleAssignment.RoleDefinitionBindings.Contains(definition))
+                        roleAssignment.RoleDefinitionBindings.Add(definition);
                 }
             }
             try
@@ -650,16 +656,15 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
                 SPField childField = _currentList.Fields[_currentList.Fields.Add(field)];
                 childField.Title = displayName;
                 childField.Required = required;
-                childField.Update();
 
                 switch (type)
                 {
-                    // Multiple values are applied only to User fields, and only after the Update
-                    // call above.
+                    // Multiple values are applied only to User fields.
                     case SPFieldType.User:
                         ((SPFieldUser)childField).AllowMultipleValues = multivalued;
                         break;
                 }
+                childField.Update();
 
                 FieldProperties properties = new FieldProperties(childField);
                 Fields.Add(properties);
@@ -710,7 +715,8 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
             
             foreach (RoleDefinitionProperties roleDefinition in roleDefinitions)
             {
-                if(roleDefinition.Type != SPRoleType.Guest)
+                // A definition that matches neither by name nor by permissions is left out.
+                if(roleDefinition.Type != SPRoleType.Guest && GetRoleAssignment(roleDefinition.Name, roleDefinition.BasePermissions) != null)
                     roleAssignment.RoleDefinitionBindings.Add(GetRoleAssignment(roleDefinition.Name, roleDefinition.BasePermissions));
             }
             try
@@ -779,31 +785,30 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
 
             PublishingPageProperties properties = null;
             // The order matters: check-in, then publish of a draft, then approval. Each later step
-            // needs the file state left by the previous one.
-            using (SPWeb web = _currentList.ParentWeb)
-            {
-                PublishingWeb publishingWeb = PublishingWeb.GetPublishingWeb(web);
-                SPList pageList = web.Lists[PublishingWeb.GetPagesListId(web)];
+            // needs the file state left by the previous one. The parent web is the list's own and
+            // stays open.
+            SPWeb web = _currentList.ParentWeb;
+            PublishingWeb publishingWeb = PublishingWeb.GetPublishingWeb(web);
+            SPList pageList = web.Lists[PublishingWeb.GetPagesListId(web)];
 
-                PublishingPage publishingPage = publishingWeb.GetPublishingPages().Add(url, GetPageLayout(layout));
-                publishingPage.Title = title;
-                publishingPage.Audience = audience;
-                publishingPage.Update();
+            PublishingPage publishingPage = publishingWeb.GetPublishingPages().Add(url, GetPageLayout(layout));
+            publishingPage.Title = title;
+            publishingPage.Audience = audience;
+            publishingPage.Update();
 
-                if (pageList.ForceCheckout)
-                    publishingPage.CheckIn("");
+            if (pageList.ForceCheckout)
+                publishingPage.CheckIn("");
 
-                // Publishing happens only while the file is still at draft level. A page library
-                // without minor versions skips it.
-                if (publishingPage.ListItem.File.Level == SPFileLevel.Draft)
-                    publishingPage.ListItem.File.Publish("");
+            // Publishing happens only while the file is still at draft level. A page library
+            // without minor versions skips it.
+            if (publishingPage.ListItem.File.Level == SPFileLevel.Draft)
+                publishingPage.ListItem.File.Publish("");
 
-                if (pageList.EnableModeration)
-                    publishingPage.ListItem.File.Approve("");
+            if (pageList.EnableModeration)
+                publishingPage.ListItem.File.Approve("");
 
-                properties = new PublishingPageProperties(publishingPage);
-                PublishingPages.Add(properties);
-            }
+            properties = new PublishingPageProperties(publishingPage);
+            PublishingPages.Add(properties);
             Log.WriteElementCreated("Publishing Page");
             return properties;
         }

@@ -56,6 +56,9 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
         {
             if (logFile != null)
                 CloseLogFile();
+            // The closed writer is dropped: when the new path cannot be opened, a later write or
+            // path opens the file again instead of writing to a closed writer.
+            logFile = null;
 
             logFile = new StreamWriter(FileLogPath, append);
             DateTime date = DateTime.Now;

@@ -80,7 +80,8 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
         lists.Add(list.DefaultViewUrl.ToLower().Replace("{web}", _currentNavigation.Web.ServerRelativeUrl));
 
       // Make a new list from GetNavigationNodes with only QuickLaunchList#Children (need to like to build a new SPNavigationNode collection)
-      foreach (SPNavigationNode rootNavigationNode in _currentNavigation.QuickLaunch)
+      // The roots are copied first too, because a heading may be deleted from the Quick Launch below.
+      foreach (SPNavigationNode rootNavigationNode in _currentNavigation.QuickLaunch.Cast<SPNavigationNode>().ToList())
       {
         // The children are copied to a separate list first, because deleting from
         // rootNavigationNode.Children while enumerating it would change the collection being
@@ -134,7 +135,7 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
     private SPNavigationNode GetNavigationNode(string title, string url)
     {
       title = title.ToLower();
-      url = url.ToLower().Replace("{web}", _currentNavigation.Web.ServerRelativeUrl).ToLower();
+      url = url.ToLower().Replace("{web}", _currentNavigation.Web.ServerRelativeUrl.TrimEnd('/')).ToLower();
 
       foreach (SPNavigationNode rootNavigationNode in _currentNavigation.QuickLaunch)
       {

@@ -72,8 +72,12 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
         /// </summary>
         private void LoadProperties()
         {
-            // Every occurrence of the web path is replaced, not only a leading one.
-            Url = _currentNode.Url.Replace(_currentNode.Navigation.Web.ServerRelativeUrl, "{Web}");
+            // Every occurrence of the web path is replaced, not only a leading one; a root site's
+            // path "/" stands only before a server-relative URL.
+            if (_currentNode.Navigation.Web.ServerRelativeUrl == "/")
+                Url = _currentNode.Url.StartsWith("/") ? "{Web}" + _currentNode.Url : _currentNode.Url;
+            else
+                Url = _currentNode.Url.Replace(_currentNode.Navigation.Web.ServerRelativeUrl, "{Web}");
             Title = _currentNode.Title;
             IsExternal = _currentNode.IsExternal;
             // Audience and Target keep their empty defaults when the property is missing or not a
@@ -103,7 +107,7 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
             Log.WriteElementUpgrading("Properties");
 
             // Applies the reverse of the "{Web}" substitution made in LoadProperties.
-            _currentNode.Url = properties.Url.Replace("{Web}", _currentNode.Navigation.Web.ServerRelativeUrl);
+            _currentNode.Url = properties.Url.Replace("{Web}", _currentNode.Navigation.Web.ServerRelativeUrl.TrimEnd('/'));
             _currentNode.Title = properties.Title;
 
             // An empty Target or Audience leaves the existing value in place rather than clearing
@@ -136,7 +140,7 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
                 {
                     // Add the child node to current node recursively
                     NodeProperties newNode = CreateNode(childProperties.Title,
-                                                        childProperties.Url.Replace("{Web}", _currentNode.Navigation.Web.ServerRelativeUrl),
+                                                        childProperties.Url.Replace("{Web}", _currentNode.Navigation.Web.ServerRelativeUrl.TrimEnd('/')),
                                                         childProperties.IsExternal);
                     // CreateNode returns null when creation failed, and that child's subtree is
                     // skipped.

@@ -141,21 +141,19 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
         }
         private void LoadChildWebParts(PublishingPage page)
         {
-            // This using disposes the SPWeb taken from the publishing page, and the manager's Web
-            // is disposed as well, so the page's web is not reused after loading.
-            using (SPWeb web = page.PublishingWeb.Web)
+            // The page's web stays open for later updates; the manager and its own Web are
+            // disposed.
+            SPWeb web = page.PublishingWeb.Web;
+            using (SPLimitedWebPartManager mgr = web.GetLimitedWebPartManager(page.Url, PersonalizationScope.Shared))
             {
-                using (SPLimitedWebPartManager mgr = web.GetLimitedWebPartManager(page.Url, PersonalizationScope.Shared))
+                // Only shared-scope web parts are captured; personal customizations are not
+                // included.
+                foreach (Microsoft.SharePoint.WebPartPages.WebPart webPart in mgr.WebParts)
                 {
-                    // Only shared-scope web parts are captured; personal customizations are not
-                    // included.
-                    foreach (Microsoft.SharePoint.WebPartPages.WebPart webPart in mgr.WebParts)
-                    {
-                        WebParts.Add(new WebPartProperties(webPart));
-                    }
-
-                    mgr.Web.Dispose();
+                    WebParts.Add(new WebPartProperties(webPart));
                 }
+
+                mgr.Web.Dispose();
             }
         }
         private void LoadProperties(PublishingPage page)
@@ -221,6 +219,7 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
                         mgr.AddWebPart(otherwp, zoneId, zoneIndex);
                         break;
                 }
+                mgr.Web.Dispose();
             }
 
             // The page is updated after the manager is disposed, so the added part is saved before

@@ -73,7 +73,7 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
                     // The replacement here is case-sensitive and only handles "{Web}", while
                     // lookups ignore case, so a URL written with "{WEB}" matches existing links
                     // but is created with the token left in.
-                    updatedNodeProperties = CreateNode(nodeProperties.Title, nodeProperties.Url.Replace("{Web}", _currentNodes.Navigation.Web.ServerRelativeUrl), nodeProperties.IsExternal);
+                    updatedNodeProperties = CreateNode(nodeProperties.Title, nodeProperties.Url.Replace("{Web}", _currentNodes.Navigation.Web.ServerRelativeUrl.TrimEnd('/')), nodeProperties.IsExternal);
                     if (updatedNodeProperties != null) updatedNodeProperties.Update(nodeProperties);
                 }
 
@@ -90,10 +90,10 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
         private NodeProperties  GetNodeProperties(string nodeUrl)
         {
             // Return NodeProperties of specific node on given url
-            nodeUrl = nodeUrl.ToLower().Replace("{web}", _currentNodes.Navigation.Web.ServerRelativeUrl);
+            nodeUrl = nodeUrl.ToLower().Replace("{web}", _currentNodes.Navigation.Web.ServerRelativeUrl.TrimEnd('/')).ToLower();
             foreach (NodeProperties nodeProperties in Nodes)
             {
-                if (nodeProperties.Url.ToLower().Replace("{web}", _currentNodes.Navigation.Web.ServerRelativeUrl) == nodeUrl) return nodeProperties;
+                if (nodeProperties.Url.ToLower().Replace("{web}", _currentNodes.Navigation.Web.ServerRelativeUrl.TrimEnd('/')).ToLower() == nodeUrl) return nodeProperties;
             }
             return null;
         }

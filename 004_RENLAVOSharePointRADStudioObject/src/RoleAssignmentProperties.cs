@@ -77,8 +77,8 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
              // Incoming levels with no match by name are skipped, never added.
              foreach (RoleDefinitionProperties bindingProperties in properties.RoleDefinitionBindings)
              {
-                 // Don't want to override built in roles...
-                 if (bindingProperties.Type == SPRoleType.Guest) continue;
+                 // Don't want to override built in roles (every type but None)...
+                 if (bindingProperties.Type != SPRoleType.None) continue;
 
                  // Matching is by name, ignoring case, so "Contribute" and "contribute" pair up.
                  RoleDefinitionProperties existingBindingProperties = GetRoleDefinitionProperties(bindingProperties.Name);

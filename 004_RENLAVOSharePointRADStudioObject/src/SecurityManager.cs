@@ -27,7 +27,7 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
             #region Remove security from objects at the destination
 
             // The destination follows the source's inheritance state, so a source that inherits
-            // makes the destination inherit too before its assignments are cleared.
+            // makes the destination inherit too; only assignments of its own are cleared.
             if (sourceWeb.HasUniqueRoleAssignments)
                 destinationWeb.BreakRoleInheritance(false);
             else
@@ -36,13 +36,16 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
             // be added further down.
             destinationWeb.RoleDefinitions.BreakInheritance(true, true);
             // Removal runs from the last index down so that removing an entry does not shift the
-            // positions still to be visited.
-            for (i = destinationWeb.RoleAssignments.Count - 1; i > -1; i--)
-            {
-                destinationWeb.RoleAssignments.Remove(i);
-            }
+            // positions still to be visited. A site or list that inherits holds its parent's
+            // assignments, which are left alone.
+            if (destinationWeb.HasUniqueRoleAssignments)
+                for (i = destinationWeb.RoleAssignments.Count - 1; i > -1; i--)
+                {
+                    destinationWeb.RoleAssignments.Remove(i);
+                }
             foreach (SPList list in destinationWeb.Lists)
             {
+                if (!list.HasUniqueRoleAssignments) continue;
                 for (i = list.RoleAssignments.Count - 1; i > -1; i--)
                 {
                     list.RoleAssignments.Remove(i);
@@ -96,15 +99,20 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
                     {
                         SPRoleAssignment roleAssignment = new SPRoleAssignment(destinationSiteGroup);
                         // Only bindings of the assignment whose member matches the current mapped
-                        // member are copied. Administrator definitions are left out.
+                        // member are copied. Administrator definitions are left out, and a
+                        // definition missing at the destination is first created from the source's.
+                        // A destination that inherits keeps its parent's assignments.
                         if (assignment.Member.Name.ToLower() == sourceRoleAssignment.Member.Name.ToLower())
                         {
                             foreach (SPRoleDefinition sourceRoleDefinition in assignment.RoleDefinitionBindings)
                             {
+                                if (!ExistsRoleDefinition(destinationWeb, sourceRoleDefinition.Name))
+                                    destinationWeb.RoleDefinitions.Add(new SPRoleDefinition(sourceRoleDefinition));
                                 SPRoleDefinition destinationRoleDefinition = destinationWeb.RoleDefinitions[sourceRoleDefinition.Name];
                                 if(destinationRoleDefinition.Type != SPRoleType.Administrator)
                                     roleAssignment.RoleDefinitionBindings.Add(destinationRoleDefinition);
-                                destinationWeb.RoleAssignments.Add(roleAssignment);
+                                if (roleAssignment.RoleDefinitionBindings.Count > 0 && destinationWeb.HasUniqueRoleAssignments)
+                                    destinationWeb.RoleAssignments.Add(roleAssignment);
                             }
                         }
                     }
@@ -144,7 +152,8 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
                                     SPRoleDefinition destinationRoleDefinition = destinationWeb.RoleDefinitions[sourceRoleDefinition.Name];
                                     if (destinationRoleDefinition.Type != SPRoleType.Administrator)
                                         roleAssignment.RoleDefinitionBindings.Add(destinationRoleDefinition);
-                                    destinationList.RoleAssignments.Add(roleAssignment);
+                                    if (roleAssignment.RoleDefinitionBindings.Count > 0)
+                                        destinationList.RoleAssignments.Add(roleAssignment);
                                 }
                             }
                         }

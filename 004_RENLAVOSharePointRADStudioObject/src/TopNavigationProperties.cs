@@ -77,7 +77,7 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
                 }
                 else
                 {
-                    NodeProperties newNode = CreateNode(node.Title, node.Url.Replace("{Web}", _currentNodes.Navigation.Web.ServerRelativeUrl), node.IsExternal);
+                    NodeProperties newNode = CreateNode(node.Title, node.Url.Replace("{Web}", _currentNodes.Navigation.Web.ServerRelativeUrl.TrimEnd('/')), node.IsExternal);
                     newNode.Update(node);
                 }
             }

@@ -191,7 +191,7 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
             }
             catch (Exception ex)
             {
-                Log.WriteException(ex, "WebPart cannot be persisted", String.Format("title = {0}", "Web part changes cannot be persisted", properties.Title));
+                Log.WriteException(ex, "WebPart cannot be persisted", String.Format("title = {0}", properties.Title));
             }
             // Both the web reached through the manager and the manager itself are disposed here,
             // so neither may be used once this method returns.

@@ -136,8 +136,7 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
             _currentWeb.SyndicationEnabled = properties.SyndicationEnabled;
             _currentWeb.TreeViewEnabled = properties.TreeViewEnabled;
             // When the source inherits permissions, the target's own assignments are discarded
-            // before the child steps run. The role assignment step may then break inheritance
-            // again.
+            // before the child steps run, and the role assignment step leaves it inheriting.
             if (!properties.HasUniqueRoleAssignments) // if we are inherited from parent, then reset to parent
                 _currentWeb.ResetRoleInheritance();
             _currentWeb.Update();
@@ -280,8 +279,8 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
 
             foreach (FieldProperties FieldProperties in properties.Fields)
             {
-                // Fields are matched by internal name. A new field gets its internal name from the
-                // display title, so it may not match the source's internal name on a later run.
+                // Fields are matched by internal name. A new field is created under the source's
+                // internal name, so a later run finds it.
                 FieldProperties webFieldProperties = GetFieldProperties(FieldProperties.InternalName);
                 if (webFieldProperties != null)
                 {
@@ -289,9 +288,9 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
                 }
                 else
                 {
-                    // Only title, type and required are given at creation; the remaining settings
-                    // come from the Update that follows.
-                    FieldProperties newFieldProperties = CreateField(FieldProperties.Title, FieldProperties.Type, FieldProperties.Required);
+                    // Only the internal name, type and required are given at creation; the title
+                    // and the remaining settings come from the Update that follows.
+                    FieldProperties newFieldProperties = CreateField(FieldProperties.InternalName, FieldProperties.Type, FieldProperties.Required);
                     newFieldProperties.Update(FieldProperties);
                 }
             }
@@ -359,16 +358,15 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
         }
 
         /// <summary>
-        /// Compares principals by reference, so this only finds a match when the assignment's
-        /// member and the given principal are the same object. An inherited assignment does not
-        /// count: UpdateRoleAssignment breaks inheritance without copying, which drops it.
+        /// Compares principals by ID. An inherited assignment does not count: UpdateRoleAssignment
+        /// breaks inheritance without copying, which drops it.
         /// </summary>
         private bool RoleAssignmentContainsPrincipal(SPPrincipal principal)
         {
             if (!_currentWeb.HasUniqueRoleAssignments) return false;
             foreach (SPRoleAssignment ra in _currentWeb.RoleAssignments)
             {
-                if (ra.Member == principal)
+                if (principal != null && ra.Member != null && ra.Member.ID == principal.ID)
                     return true;
             }
             return false;
@@ -381,15 +379,18 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
         private void UpdateRoleAssignments(WebProperties properties)
         {
             Log.WriteElementUpgrading("Role assignments");
-            foreach (RoleAssignmentProperties roleAssignmentProperties in properties.RoleAssignments)
-            {
-                // GetGroup creates the group when it is missing, so every source assignment names
-                // an existing site group by this point.
-                if (RoleAssignmentContainsPrincipal( GetGroup(roleAssignmentProperties.MemberGroupName)))
-                    UpdateRoleAssignment(roleAssignmentProperties.MemberGroupName, roleAssignmentProperties.RoleDefinitionBindings);
-                else
-                    CreateRoleAssignment(roleAssignmentProperties.MemberGroupName, roleAssignmentProperties.RoleDefinitionBindings);
-            }
+            // A site that inherits carries its parent's assignments, which this site then inherits
+            // as well (UpdateProperties made it inherit).
+            if (properties.HasUniqueRoleAssignments)
+                foreach (RoleAssignmentProperties roleAssignmentProperties in properties.RoleAssignments)
+                {
+                    // GetGroup creates the group when it is missing, so every source assignment names
+                    // an existing site group by this point.
+                    if (RoleAssignmentContainsPrincipal( GetGroup(roleAssignmentProperties.MemberGroupName)))
+                        UpdateRoleAssignment(roleAssignmentProperties.MemberGroupName, roleAssignmentProperties.RoleDefinitionBindings);
+                    else
+                        CreateRoleAssignment(roleAssignmentProperties.MemberGroupName, roleAssignmentProperties.RoleDefinitionBindings);
+                }
             Log.WriteElementUpgraded("Role assignments");
         }
 
@@ -620,12 +621,10 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
         private void LoadChildWebs(SPWeb web)
         {
             Log.WriteElementLoading(string.Format("Webs (count = {0})", web.Webs.Count));
-            // Each child site object is disposed right after its model is built. The child model
-            // keeps its own reference, so later updates through that model use a disposed object.
+            // Each child model keeps its site object for later updates, so it stays open.
             foreach (SPWeb childWeb in web.Webs)
             {
                 Webs.Add(new WebProperties(childWeb));
-                childWeb.Dispose();
             }
             Log.WriteElementLoaded("Webs");
         }
@@ -773,9 +772,11 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
             {
                 // Guest bindings are skipped, because they cannot be assigned directly. Bindings
                 // are only ever added here, never removed, so extra target bindings stay.
-                if (roleDefinition.Type != SPRoleType.Guest)
-                    if (!roleAssignment.RoleDefinitionBindings.Contains(GetRoleDefinition(roleDefinition.Name, roleDefinition.BasePermissions)))
-                        roleAssignment.RoleDefinitionBindings.Add(GetRoleDefinition(roleDefinition.Name, roleDefinition.BasePermissions));
+                // A definition that matches neither by name nor by permissions is left out.
+                SPRoleDefinition definition = GetRoleDefinition(roleDefinition.Name, roleDefinition.BasePermissions);
+                if (roleDefinition.Type != SPRoleType.Guest && definition != null)
+                    if (!roleAssignment.RoleDefinitionBindings.Contains(definition))
+                        roleAssignment.RoleDefinitionBindings.Add(definition);
             }
 
             try
@@ -816,9 +817,9 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
 
             foreach (RoleDefinitionProperties roleDefinition in roleDefinitions)
             {
-                // GetRoleDefinition can return null when neither the name nor the permission set
-                // matches.
-                if (roleDefinition.Type != SPRoleType.Guest)
+                // GetRoleDefinition returns null when neither the name nor the permission set
+                // matches, and that definition is left out.
+                if (roleDefinition.Type != SPRoleType.Guest && GetRoleDefinition(roleDefinition.Name, roleDefinition.BasePermissions) != null)
                     roleAssignment.RoleDefinitionBindings.Add(GetRoleDefinition(roleDefinition.Name, roleDefinition.BasePermissions));
             }
 
@@ -984,13 +985,11 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
         {
             Log.WriteElementCreating("Web");
             WebProperties webProperties = null;
-            // The new subweb is disposed when the using block ends, but the returned model still
-            // holds it as its site for the Update that follows.
-            using (SPWeb web = _currentWeb.Webs.Add(url, title, description, localeID, webTemplate, useUniquePermissions, false))
-            {
-                webProperties = new WebProperties(web);
-                Webs.Add(webProperties);
-            }
+            // The returned model holds the new subweb as its site for the Update that follows, so
+            // it stays open.
+            SPWeb web = _currentWeb.Webs.Add(url, title, description, localeID, webTemplate, useUniquePermissions, false);
+            webProperties = new WebProperties(web);
+            Webs.Add(webProperties);
             Log.WriteElementCreated("Web");
             return webProperties;
         }

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL;
+using System.Text.RegularExpressions;
 using System.Threading;
 using RENLAVO.SharePoint.RADStudio.Common;
 using Microsoft.SharePoint;
@@ -27,15 +28,16 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.Controls
 
         /// <summary>
         /// Runs on a worker thread started by buCopy_Click, so the panel stays responsive during
-        /// the copy.
+        /// the copy. It works on the addresses and a copy of the mappings taken at the click, so
+        /// the screen can be used meanwhile.
         /// </summary>
-        private void CopySecurity()
+        private void CopySecurity(string sourceUrl, string destinationUrl, Dictionary<string, string> copyMappings)
         {
             EventObserver.Instance.DoExecutionStatusChange("Copying security...");
             SecurityManager securityManager = new SecurityManager();
             try
             {
-                securityManager.CopySecurity(tbSharePointSiteSourceUrl.Text, tbSharePointSiteDestinationUrl.Text, mappings);
+                securityManager.CopySecurity(sourceUrl, destinationUrl, copyMappings);
             }
             catch(Exception ex)
             {
@@ -53,7 +55,9 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.Controls
 
         private void buCopy_Click(object sender, EventArgs e)
         {
-            Thread copySecurityThread = new Thread(CopySecurity);
+            string sourceUrl = tbSharePointSiteSourceUrl.Text, destinationUrl = tbSharePointSiteDestinationUrl.Text;
+            Dictionary<string, string> copyMappings = new Dictionary<string, string>(mappings);
+            Thread copySecurityThread = new Thread(() => CopySecurity(sourceUrl, destinationUrl, copyMappings));
             copySecurityThread.Start();
         }
 
@@ -163,18 +167,16 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.Controls
 
             try
             {
-                SPSite spSite = new SPSite(tbSharePointSiteSourceUrl.Text);
-                SPWeb spWeb = spSite.OpenWeb();
-                
-                // The list is cleared only after the site has opened, so a bad address leaves the
-                // previous groups in place.
-                cbSourceSPGroup.Items.Clear();
+                using (SPSite spSite = new SPSite(tbSharePointSiteSourceUrl.Text))
+                using (SPWeb spWeb = spSite.OpenWeb())
+                {
+                    // The list is cleared only after the site has opened, so a bad address leaves the
+                    // previous groups in place.
+                    cbSourceSPGroup.Items.Clear();
 
-                foreach (SPGroup group in spWeb.Groups)
-                    cbSourceSPGroup.Items.Add(group.Name);
-
-                spWeb.Dispose();
-                spSite.Dispose();
+                    foreach (SPGroup group in spWeb.Groups)
+                        cbSourceSPGroup.Items.Add(group.Name);
+                }
             }
             catch (Exception)
             {
@@ -195,22 +197,22 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.Controls
 
             try
             {
-                SPSite sp = new SPSite(tb.Text);
-                // Removing the site collection URL from the typed address leaves the path of the
-                // site below it.
-                SPWeb web = sp.AllWebs[tb.Text.Replace(sp.Url, string.Empty)];
-                if (!web.Exists)
+                using (SPSite sp = new SPSite(tb.Text))
+                // Removing the site collection URL (in any letter case) from the typed address
+                // leaves the path of the site below it.
+                using (SPWeb web = sp.AllWebs[Regex.Replace(tb.Text, Regex.Escape(sp.Url), string.Empty, RegexOptions.IgnoreCase)])
                 {
-                    tb.BackColor = Color.Red;
-                    tb.ForeColor = Color.White;
+                    if (!web.Exists)
+                    {
+                        tb.BackColor = Color.Red;
+                        tb.ForeColor = Color.White;
+                    }
+                    else
+                    {
+                        tb.BackColor = Color.White;
+                        tb.ForeColor = Color.Black;
+                    }
                 }
-                else
-                {
-                    tb.BackColor = Color.White;
-                    tb.ForeColor = Color.Black;
-                }
-                web.Dispose();
-                sp.Dispose();
             }
             catch (Exception)
             {

@@ -47,23 +47,26 @@ namespace RENLAVO.SharePoint.RADStudio.Tools.BAL
                         // XMLPath is only read when GenerateXML is true.
                         if (GenerateXML) xml = string.Format("-xml \"{0}\"", _xmlPath);
 
-                        Process ps = new Process();
-                        // The analyzer is found relative to the application's startup folder, so
-                        // it must ship in an SPDisposeChecker subfolder there. Path.Combine keeps
-                        // the path valid under Mono, where a backslash is not a separator.
-                        ps.StartInfo.FileName = System.IO.Path.Combine(Application.StartupPath, "SPDisposeChecker", "SPDisposeCheck.exe");
-                        // The target path is quoted so that a path with spaces reaches the
-                        // analyzer as one argument.
-                        ps.StartInfo.Arguments = string.Format("\"{0}\" {1} {2}", Path, debug, xml);
-                        // Run waits for the analyzer to exit and returns what it wrote to its
-                        // standard output: its findings.
-                        ps.StartInfo.UseShellExecute = false;
-                        ps.StartInfo.RedirectStandardOutput = true;
-                        ps.Start();
-                        string output = ps.StandardOutput.ReadToEnd();
-                        ps.WaitForExit();
+                        // The process is released once the analyzer has exited.
+                        using (Process ps = new Process())
+                        {
+                            // The analyzer is found relative to the application's startup folder, so
+                            // it must ship in an SPDisposeChecker subfolder there. Path.Combine keeps
+                            // the path valid under Mono, where a backslash is not a separator.
+                            ps.StartInfo.FileName = System.IO.Path.Combine(Application.StartupPath, "SPDisposeChecker", "SPDisposeCheck.exe");
+                            // The target path is quoted so that a path with spaces reaches the
+                            // analyzer as one argument.
+                            ps.StartInfo.Arguments = string.Format("\"{0}\" {1} {2}", Path, debug, xml);
+                            // Run waits for the analyzer to exit and returns what it wrote to its
+                            // standard output: its findings.
+                            ps.StartInfo.UseShellExecute = false;
+                            ps.StartInfo.RedirectStandardOutput = true;
+                            ps.Start();
+                            string output = ps.StandardOutput.ReadToEnd();
+                            ps.WaitForExit();
 
-                        return output;
+                            return output;
+                        }
                 }
         }
 }

@@ -38,8 +38,10 @@ namespace RENLAVO.SharePoint.RADStudio.UI.Common.Coordination
         /// </summary>
         public void DoExecutionStatusChange(string newStatus)
         {
-            if (_executionStatusChanged != null)
-                _executionStatusChanged(this, newStatus);
+            // Read once, so a handler removed on another thread meanwhile cannot leave it null.
+            ExecutionStatusChangedEventHandler executionStatusChanged = _executionStatusChanged;
+            if (executionStatusChanged != null)
+                executionStatusChanged(this, newStatus);
         }
 
     }

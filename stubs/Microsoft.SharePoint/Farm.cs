@@ -30,9 +30,11 @@
 //
 // Any other attribute sets the property of that name (ignoring case), e.g. description, onQuickLaunch,
 // enableVersioning, rowLimit; on a navigation node it becomes an entry of its Properties (nodeType="Area").
-// A subsite or list with unique="true" has its own role assignments; else it inherits. A subsite with
-// roleDefinition elements has its own permission levels. Lists are read in order, so a lookup column
-// names a list declared before it.
+// A subsite or list with unique="true" has its own role assignments; else it inherits, and its
+// parent's assignments can be read there but not changed. A subsite with roleDefinition elements has
+// its own permission levels. Lists are read in order, so a lookup column names a list declared before it.
+// As the server does, the stand-in refuses a role assignment without a permission level or a null
+// level, and ends an enumeration of navigation nodes that are added or deleted meanwhile.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;

@@ -70,7 +70,7 @@ namespace Microsoft.SharePoint.Navigation
 
         public void Delete(SPNavigationNode node) { Items.Remove(node); }
 
-        /// <summary>Enumerates the nodes as they were when it began, so nodes can be deleted meanwhile.</summary>
-        public IEnumerator GetEnumerator() { return Items.ToArray().GetEnumerator(); }
+        /// <summary>Enumerates the live nodes: adding or deleting one meanwhile ends the enumeration with an error.</summary>
+        public IEnumerator GetEnumerator() { return Items.GetEnumerator(); }
     }
 }

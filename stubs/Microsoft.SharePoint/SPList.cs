@@ -82,8 +82,8 @@ namespace Microsoft.SharePoint
         public Workflow.SPWorkflowAssociationCollection WorkflowAssociations { get; private set; }
         public SPListItemCollection Items { get; private set; }
 
-        /// <summary>Its own assignments, or its site's while it inherits.</summary>
-        public SPRoleAssignmentCollection RoleAssignments { get { return _ownAssignments ?? ParentWeb.RoleAssignments; } }
+        /// <summary>Its own assignments, or its site's (not to be changed here) while it inherits.</summary>
+        public SPRoleAssignmentCollection RoleAssignments { get { return _ownAssignments ?? ParentWeb.RoleAssignments.Inherited(); } }
 
         public void Update() { }
 

@@ -155,8 +155,8 @@ namespace Microsoft.SharePoint
         public bool HasUniqueRoleAssignments { get { return _ownAssignments != null; } }
         public bool HasUniqueRoleDefinitions { get { return _ownDefinitions != null; } }
 
-        /// <summary>Its own assignments, or its parent's while it inherits.</summary>
-        public SPRoleAssignmentCollection RoleAssignments { get { return _ownAssignments ?? _parent.RoleAssignments; } }
+        /// <summary>Its own assignments, or its parent's (not to be changed here) while it inherits.</summary>
+        public SPRoleAssignmentCollection RoleAssignments { get { return _ownAssignments ?? _parent.RoleAssignments.Inherited(); } }
 
         internal List<SPRoleDefinition> DefinitionList { get { return _ownDefinitions ?? _parent.DefinitionList; } }
 

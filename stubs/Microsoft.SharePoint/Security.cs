@@ -120,12 +120,23 @@ namespace Microsoft.SharePoint
     public class SPRoleAssignmentCollection : IEnumerable
     {
         internal List<SPRoleAssignment> Items = new List<SPRoleAssignment>();
+        private bool _inherited;
 
         public int Count { get { return Items.Count; } }
+
+        /// <summary>These assignments as an object that inherits them sees them: readable, not changeable.</summary>
+        internal SPRoleAssignmentCollection Inherited() { return new SPRoleAssignmentCollection { Items = Items, _inherited = true }; }
+
+        private void CheckOwn()
+        {
+            if (_inherited) throw new InvalidOperationException("The role assignments are inherited: break the inheritance first.");
+        }
 
         /// <summary>Adds the assignment, or merges its bindings into the member's existing one.</summary>
         public void Add(SPRoleAssignment roleAssignment)
         {
+            CheckOwn();
+            if (roleAssignment.RoleDefinitionBindings.Count == 0) throw new ArgumentException("A role assignment needs at least one permission level.");
             SPRoleAssignment existing = Items.FirstOrDefault(a => a.Member.ID == roleAssignment.Member.ID);
             if (existing == null)
                 Items.Add(roleAssignment);
@@ -134,9 +145,9 @@ namespace Microsoft.SharePoint
                     existing.RoleDefinitionBindings.Add(definition);
         }
 
-        public void Remove(int index) { Items.RemoveAt(index); }
+        public void Remove(int index) { CheckOwn(); Items.RemoveAt(index); }
 
-        public void Remove(SPPrincipal principal) { Items.RemoveAll(a => a.Member.ID == principal.ID); }
+        public void Remove(SPPrincipal principal) { CheckOwn(); Items.RemoveAll(a => a.Member.ID == principal.ID); }
 
         public SPRoleAssignment GetAssignmentByPrincipal(SPPrincipal principal)
         {
@@ -234,7 +245,8 @@ namespace Microsoft.SharePoint
 
         public void Add(SPRoleDefinition roleDefinition)
         {
-            if (roleDefinition != null && !Contains(roleDefinition)) Items.Add(roleDefinition);
+            if (roleDefinition == null) throw new ArgumentNullException("roleDefinition");
+            if (!Contains(roleDefinition)) Items.Add(roleDefinition);
         }
 
         /// <summary>Copies of a permission level keep its Id, so they count as the same level.</summary>
