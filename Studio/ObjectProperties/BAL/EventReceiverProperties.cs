@@ -43,22 +43,21 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
         }
 
         /// <summary>
-        /// The parameter is an event receiver definition despite its name. A null argument throws
-        /// on the first property read.
+        /// A null argument throws on the first property read.
         /// </summary>
-        public void LoadProperties(Microsoft.SharePoint.SPEventReceiverDefinition contentType)
+        public void LoadProperties(Microsoft.SharePoint.SPEventReceiverDefinition eventReceiver)
         {
-            Assembly = contentType.Assembly;
-            Class = contentType.Class;
-            ContextEventType = contentType.ContextEventType;
-            Data = contentType.Data;
-            Filter = contentType.Filter;
-            HostType = contentType.HostType;
-            Id = contentType.Id;
+            Assembly = eventReceiver.Assembly;
+            Class = eventReceiver.Class;
+            ContextEventType = eventReceiver.ContextEventType;
+            Data = eventReceiver.Data;
+            Filter = eventReceiver.Filter;
+            HostType = eventReceiver.HostType;
+            Id = eventReceiver.Id;
 
-            Name = contentType.Name;
-            SequenceNumber = contentType.SequenceNumber;
-            Type = contentType.Type;
+            Name = eventReceiver.Name;
+            SequenceNumber = eventReceiver.SequenceNumber;
+            Type = eventReceiver.Type;
         }
 
         public void Update(ContentTypeProperties properties)

@@ -367,12 +367,12 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
                 {
                     // The view type string is parsed ignoring case. An unknown value makes
                     // Enum.Parse throw, and that throw is outside any try block here.
-                    ViewProperties childFView = CreateChildView(view.Title, view.ViewFields, view.Query, view.RowLimit,
+                    ViewProperties childView = CreateChildView(view.Title, view.ViewFields, view.Query, view.RowLimit,
                         view.Paged, view.DefaultView, (SPViewCollection.SPViewType)Enum.Parse(
                         typeof(SPViewCollection.SPViewType), view.Type, true));
                     // A null result means creation failed and was already logged.
-                    if (childFView != null)
-                        childFView.Update(view);
+                    if (childView != null)
+                        childView.Update(view);
                 }
             }
             Log.WriteElementUpgraded("Views");
@@ -405,10 +405,10 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
                     item.Update(publishingPage);
                 else
                 {
-                    PublishingPageProperties childFPublishingPage = CreateChildPublishingPage(publishingPage.Url,
+                    PublishingPageProperties childPublishingPage = CreateChildPublishingPage(publishingPage.Url,
                         publishingPage.Layout, publishingPage.Title, publishingPage.Audience);
                     // The result is used without a null check.
-                    childFPublishingPage.Update(publishingPage);
+                    childPublishingPage.Update(publishingPage);
                 }
             }
             Log.WriteElementUpgraded("Publishing Pages");
@@ -716,8 +716,8 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
             foreach (RoleDefinitionProperties roleDefinition in roleDefinitions)
             {
                 // A definition that matches neither by name nor by permissions is left out.
-                if(roleDefinition.Type != SPRoleType.Guest && GetRoleAssignment(roleDefinition.Name, roleDefinition.BasePermissions) != null)
-                    roleAssignment.RoleDefinitionBindings.Add(GetRoleAssignment(roleDefinition.Name, roleDefinition.BasePermissions));
+                if(roleDefinition.Type != SPRoleType.Guest && GetRoleDefinition(roleDefinition.Name, roleDefinition.BasePermissions) != null)
+                    roleAssignment.RoleDefinitionBindings.Add(GetRoleDefinition(roleDefinition.Name, roleDefinition.BasePermissions));
             }
             try
             {
@@ -740,29 +740,6 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
             Log.WriteElementCreated("Role Association");
 
             return properties;
-        }
-
-        /// <summary>
-        /// This has the same lookup as GetRoleDefinition: by name first, then by exactly equal base
-        /// permissions, otherwise null.
-        /// </summary>
-        private SPRoleDefinition GetRoleAssignment(string roleName, SPBasePermissions basePerms)
-        {
-            SPRoleDefinition roleDefinition;
-            try { roleDefinition = _currentList.ParentWeb.RoleDefinitions[roleName]; }
-            catch (Exception)
-            {
-                foreach (SPRoleDefinition rd in _currentList.ParentWeb.RoleDefinitions)
-                {
-                    if (rd.BasePermissions == basePerms)
-                    {
-                        roleDefinition = rd;
-                        return roleDefinition;
-                    }
-                }
-                roleDefinition = null;
-            }
-            return roleDefinition;
         }
 
         private SPGroup GetGroup(string groupName)
@@ -846,20 +823,20 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
 
         private ContentTypeProperties GetContentTypeProperties(string contentTypeName)
         {
-            foreach (ContentTypeProperties fContentType in ContentTypes)
+            foreach (ContentTypeProperties contentTypeProperties in ContentTypes)
             {
-                if(fContentType.Name.ToLower() == contentTypeName.ToLower())
-                    return fContentType;
+                if(contentTypeProperties.Name.ToLower() == contentTypeName.ToLower())
+                    return contentTypeProperties;
             }
 
-            List<string> SpSerStdContentTypesList = new List<string>();
+            List<string> rootContentTypeNames = new List<string>();
             foreach (SPContentType contentType in _currentList.ParentWeb.Site.RootWeb.ContentTypes)
             {
-                SpSerStdContentTypesList.Add(contentType.Name);
+                rootContentTypeNames.Add(contentType.Name);
             }
             // List content types are matched ignoring case, but this fallback matches the name
             // exactly. For example, "Document" matches here while "document" does not.
-            if (SpSerStdContentTypesList.Contains(contentTypeName))
+            if (rootContentTypeNames.Contains(contentTypeName))
                 return new ContentTypeProperties(_currentList.ParentWeb.Site.RootWeb.ContentTypes[contentTypeName]);
             else
                 return null;

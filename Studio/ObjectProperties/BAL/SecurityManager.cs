@@ -68,7 +68,7 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
                         destinationSiteGroups.Add(mappings[sourceRoleAssignment.Member.Name.ToLower()], sourceWeb.CurrentUser, sourceWeb.CurrentUser, string.Empty);
 
                     // The source group is looked up by the lower-cased member name.
-                    SPGroup sourceDestinationSiteGroup = sourceWeb.SiteGroups[sourceRoleAssignment.Member.Name.ToLower()];
+                    SPGroup sourceSiteGroup = sourceWeb.SiteGroups[sourceRoleAssignment.Member.Name.ToLower()];
                     SPGroup destinationSiteGroup = destinationSiteGroups[mappings[sourceRoleAssignment.Member.Name.ToLower()]];
 
                     // Logins are gathered first and removed in one call, so the Users collection
@@ -80,7 +80,7 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
                     }
                     destinationSiteGroup.Users.RemoveCollection(usersToRemove.ToArray());
 
-                    foreach (SPUser user in sourceDestinationSiteGroup.Users)
+                    foreach (SPUser user in sourceSiteGroup.Users)
                     {
                         // A source user with no matching login among the destination's site users
                         // makes this lookup or the add fail; the empty catch skips that user and

@@ -114,11 +114,11 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
 
             // Retrieve current web part information 
             SPWeb publishingWeb = publishingPage.PublishingWeb.Web;
-            SPLimitedWebPartManager spwppage = publishingWeb.GetLimitedWebPartManager(publishingPage.Url, System.Web.UI.WebControls.WebParts.PersonalizationScope.Shared);
+            SPLimitedWebPartManager webPartManager = publishingWeb.GetLimitedWebPartManager(publishingPage.Url, System.Web.UI.WebControls.WebParts.PersonalizationScope.Shared);
 
             // Matches by title only; if several parts share a title, the last one in page order
             // wins. With no match, the loaded part is kept and saved through this manager.
-            foreach (Microsoft.SharePoint.WebPartPages.WebPart wp in spwppage.WebParts)
+            foreach (Microsoft.SharePoint.WebPartPages.WebPart wp in webPartManager.WebParts)
             {
                 if (wp.Title == _currentWebPart.Title )
                 {
@@ -187,7 +187,7 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
             {
                 // A failed save is logged and not rethrown, so Update returns normally and the
                 // caller gets no sign that nothing was persisted.
-                spwppage.SaveChanges(_currentWebPart);
+                webPartManager.SaveChanges(_currentWebPart);
             }
             catch (Exception ex)
             {
@@ -195,8 +195,8 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
             }
             // Both the web reached through the manager and the manager itself are disposed here,
             // so neither may be used once this method returns.
-            spwppage.Web.Dispose();
-            spwppage.Dispose();
+            webPartManager.Web.Dispose();
+            webPartManager.Dispose();
             
             Log.WriteElementUpgraded("Content");
         }

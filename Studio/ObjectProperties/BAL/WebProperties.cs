@@ -184,34 +184,34 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
         {
             Log.WriteElementUpgrading("lists");
 
-            foreach (ListProperties ListProperties in properties.Lists)
+            foreach (ListProperties listProperties in properties.Lists)
             {
                 // Lists without a default view are skipped, because the match key and the new list
                 // URL both come from the view URL.
-                if (ListProperties.DefaultView == null) continue;  // if there is no list view, we dont create list
+                if (listProperties.DefaultView == null) continue;  // if there is no list view, we dont create list
 
                 // Normalises the view URL to a list folder URL, for example
                 // "/Lists/Tasks/AllItems.aspx" becomes "lists/tasks". A URL that contains ".aspx"
                 // but no "/" after the leading slash is removed would make Remove get -1 and
                 // throw.
-                string defaultViewUrl = ListProperties.DefaultView.Url.ToLower();
+                string defaultViewUrl = listProperties.DefaultView.Url.ToLower();
                 if (defaultViewUrl.StartsWith("/")) defaultViewUrl = defaultViewUrl.Remove(0, 1);
                 if (defaultViewUrl.Contains(".aspx")) defaultViewUrl = defaultViewUrl.Remove(defaultViewUrl.LastIndexOf("/"));
 
                 // Matches by title or by folder URL, ignoring case, so a renamed list is still
                 // found when its URL is unchanged.
-                ListProperties webListProperties = GetListProperties(ListProperties.Title, defaultViewUrl);
+                ListProperties webListProperties = GetListProperties(listProperties.Title, defaultViewUrl);
 
                 if (webListProperties != null)
                 {
-                    webListProperties.Update(ListProperties);
+                    webListProperties.Update(listProperties);
                 }
                 else
                 {
-                    if (ListProperties.DefaultView == null) continue;  // if there is no list view, we dont create list
+                    if (listProperties.DefaultView == null) continue;  // if there is no list view, we dont create list
                     // The full view URL is passed; CreateList normalises it the same way as above.
-                    ListProperties newListProperties = CreateList(ListProperties.Title, ListProperties.Description, ListProperties.DefaultView.Url, ListProperties.TemplateFeatureId, ListProperties.BaseTemplate);
-                    newListProperties.Update(ListProperties);
+                    ListProperties newListProperties = CreateList(listProperties.Title, listProperties.Description, listProperties.DefaultView.Url, listProperties.TemplateFeatureId, listProperties.BaseTemplate);
+                    newListProperties.Update(listProperties);
                 }
             }
             Log.WriteElementUpgraded("Lists");
@@ -277,21 +277,21 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
         {
             Log.WriteElementUpgrading("fields");
 
-            foreach (FieldProperties FieldProperties in properties.Fields)
+            foreach (FieldProperties fieldProperties in properties.Fields)
             {
                 // Fields are matched by internal name. A new field is created under the source's
                 // internal name, so a later run finds it.
-                FieldProperties webFieldProperties = GetFieldProperties(FieldProperties.InternalName);
+                FieldProperties webFieldProperties = GetFieldProperties(fieldProperties.InternalName);
                 if (webFieldProperties != null)
                 {
-                    webFieldProperties.Update(FieldProperties);
+                    webFieldProperties.Update(fieldProperties);
                 }
                 else
                 {
                     // Only the internal name, type and required are given at creation; the title
                     // and the remaining settings come from the Update that follows.
-                    FieldProperties newFieldProperties = CreateField(FieldProperties.InternalName, FieldProperties.Type, FieldProperties.Required);
-                    newFieldProperties.Update(FieldProperties);
+                    FieldProperties newFieldProperties = CreateField(fieldProperties.InternalName, fieldProperties.Type, fieldProperties.Required);
+                    newFieldProperties.Update(fieldProperties);
                 }
             }
             Log.WriteElementUpgraded("Fields");
@@ -403,21 +403,21 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
         {
             Log.WriteElementUpgrading("content types");
 
-            foreach (ContentTypeProperties ContentTypeProperties in properties.ContentTypes)
+            foreach (ContentTypeProperties contentTypeProperties in properties.ContentTypes)
             {
                 // Content types are matched by name, ignoring case. A missing one is created from
                 // the root web's parent type with the name ParentContentTypeName.
-                ContentTypeProperties webContentTypeProperties = GetContentTypeProperties(ContentTypeProperties.Name);
+                ContentTypeProperties webContentTypeProperties = GetContentTypeProperties(contentTypeProperties.Name);
 
 
                 if (webContentTypeProperties != null)
                 {
-                    webContentTypeProperties.Update(ContentTypeProperties);
+                    webContentTypeProperties.Update(contentTypeProperties);
                 }
                 else
                 {
-                    ContentTypeProperties newContentTypeProperties = CreateContentType(_currentWeb.Site.RootWeb.ContentTypes[ContentTypeProperties.ParentContentTypeName], ContentTypeProperties.Name);
-                    newContentTypeProperties.Update(ContentTypeProperties);
+                    ContentTypeProperties newContentTypeProperties = CreateContentType(_currentWeb.Site.RootWeb.ContentTypes[contentTypeProperties.ParentContentTypeName], contentTypeProperties.Name);
+                    newContentTypeProperties.Update(contentTypeProperties);
                 }
             }
             Log.WriteElementUpgraded("Content types");
@@ -606,9 +606,9 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
         private void LoadContentTypes(SPWeb web)
         {
             Log.WriteElementLoading(string.Format("Content Types (count = {0})", web.ContentTypes.Count));
-            foreach (SPContentType ContentType in web.ContentTypes)
+            foreach (SPContentType contentType in web.ContentTypes)
             {
-                ContentTypes.Add(new ContentTypeProperties(ContentType));
+                ContentTypes.Add(new ContentTypeProperties(contentType));
             }
             Log.WriteElementLoaded("Content Types");
         }
@@ -1004,17 +1004,17 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
         {
             // Returns the first list whose title or folder URL matches, ignoring case; lists
             // without a default view never match.
-            foreach (ListProperties ListProperties in Lists)
+            foreach (ListProperties listProperties in Lists)
             {
-                if (ListProperties.DefaultView == null) continue;
+                if (listProperties.DefaultView == null) continue;
 
-                string webDefaultViewUrl = ListProperties.DefaultView.Url.ToLower();
+                string webDefaultViewUrl = listProperties.DefaultView.Url.ToLower();
                 if (webDefaultViewUrl.StartsWith("/")) webDefaultViewUrl = webDefaultViewUrl.Remove(0, 1);
                 if (webDefaultViewUrl.Contains(".aspx")) webDefaultViewUrl = webDefaultViewUrl.Remove(webDefaultViewUrl.LastIndexOf("/"));
 
                 // A title match wins even when the URL is different, so two lists can end up
                 // matched to the same target list.
-                if (ListProperties.Title.ToLower() == listName.ToLower() || webDefaultViewUrl.ToLower() == defaultViewUrl.ToLower()) return ListProperties;
+                if (listProperties.Title.ToLower() == listName.ToLower() || webDefaultViewUrl.ToLower() == defaultViewUrl.ToLower()) return listProperties;
             }
             return null;
         }
@@ -1027,9 +1027,9 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
         /// <returns>ContentTypeProperties</returns>
         private ContentTypeProperties GetContentTypeProperties(string contentTypeName)
         {
-            foreach (ContentTypeProperties ContentTypeProperties in ContentTypes)
+            foreach (ContentTypeProperties contentTypeProperties in ContentTypes)
             {
-                if (ContentTypeProperties.Name.ToLower() == contentTypeName.ToLower()) return ContentTypeProperties;
+                if (contentTypeProperties.Name.ToLower() == contentTypeName.ToLower()) return contentTypeProperties;
             }
             return null;
         }
