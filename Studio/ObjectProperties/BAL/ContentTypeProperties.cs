@@ -174,7 +174,7 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
                 if (fieldProperties != null) continue;
 
                 // Ok, we don't have that field, so create it
-                FieldProperties newField = CreateChildField(field.Title, field.Type, field.Required);
+                CreateChildField(field.Title, field.Type, field.Required);
             }
 
             Log.WriteElementUpgraded("Fields");

@@ -98,7 +98,7 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
 
         SpecificProperties.Add(new SpecificProperty(propertyInfo.Name, field.GetProperty(propertyInfo.Name)));
       }
-      foreach (FieldInfo fieldInfo in ((System.Object)field).GetType().GetFields())
+      foreach (FieldInfo fieldInfo in field.GetType().GetFields())
       {
         if (SPFieldCommonProperties.Contains(fieldInfo.Name)) continue;
         if (!fieldInfo.FieldType.IsSerializable) continue;
@@ -133,7 +133,7 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
       AllowDeletion = field.AllowDeletion;
       // Only User fields are cast to read AllowMultipleValues; for other field types it stays
       // false.
-      if (field.Type == SPFieldType.User) AllowMultipleValues = ((SPFieldLookup)(SPFieldUser)field).AllowMultipleValues;
+      if (field.Type == SPFieldType.User) AllowMultipleValues = ((SPFieldUser)field).AllowMultipleValues;
       CanBeDeleted = field.CanBeDeleted;
       CanToggleHidden = field.CanToggleHidden;
       DefaultFormula = field.DefaultFormula;
@@ -162,11 +162,11 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
       ShowInNewForm = field.ShowInNewForm;
       ShowInVersionHistory = field.ShowInVersionHistory;
       ShowInViewForms = field.ShowInViewForms;
-      FieldTypeName = ((System.Object)field).GetType().AssemblyQualifiedName;
+      FieldTypeName = field.GetType().AssemblyQualifiedName;
       // Only the parameter names of the first constructor returned by reflection are kept.
-      if (((System.Object)field).GetType().GetConstructors().Length > 0)
+      if (field.GetType().GetConstructors().Length > 0)
       {
-        System.Reflection.ParameterInfo[] parameterInfos = ((System.Object)field).GetType().GetConstructors()[0].GetParameters();
+        System.Reflection.ParameterInfo[] parameterInfos = field.GetType().GetConstructors()[0].GetParameters();
         foreach (System.Reflection.ParameterInfo parameterInfo in parameterInfos)
           ConstructorParamsFieldNames.Add(parameterInfo.Name);
       }
@@ -309,16 +309,15 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
     /// </summary>
     private string LookupListName(string listNameOrID)
     {
-      string listNameOrID2 = listNameOrID.ToLower();
+      string lowerListNameOrID = listNameOrID.ToLower();
 
-      listNameOrID2 = listNameOrID.ToLower();
-      if (listNameOrID2 == "docs") return "Docs";
-      if (listNameOrID2 == "self") return "Self";
-      if (listNameOrID2 == "userinfo") return "UserInfo";
+      if (lowerListNameOrID == "docs") return "Docs";
+      if (lowerListNameOrID == "self") return "Self";
+      if (lowerListNameOrID == "userinfo") return "UserInfo";
 
       try
       {
-        Guid id = new Guid(listNameOrID2);
+        Guid id = new Guid(lowerListNameOrID);
         return _currentField.ParentList.ParentWeb.Lists[id].Title;
       }
       catch

@@ -193,7 +193,7 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
                     && !EventReceivers.Exists(r => r.Type == item.Type && r.Assembly == item.Assembly && r.Class == item.Class))
                 {
                     // create a new item as it does not exists
-                    EventReceiverProperties eventReciver = CreateEventReceiver(item);
+                    CreateEventReceiver(item);
                 }
             }
             Log.WriteElementUpgraded("Event Receivers");
@@ -265,10 +265,7 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
                 foreach (SPRoleDefinition rd in _currentList.ParentWeb.RoleDefinitions)
                 {
                     if (rd.BasePermissions == basePerms)
-                    {
-                        roleDefinition = rd;
-                        return roleDefinition;
-                    }
+                        return rd;
                 }
                 roleDefinition = null;
             }
@@ -621,11 +618,9 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
             FieldProperties field = null;
             try
             {
-                string staticName = string.Empty;
                 // The returned static name is used to read back the created field.
-                staticName = _currentList.Fields.AddLookup(displayName, lookupListID, required);
-                SPField tmp = _currentList.Fields.GetFieldByInternalName(staticName);
-                field = new FieldProperties(tmp);
+                string staticName = _currentList.Fields.AddLookup(displayName, lookupListID, required);
+                field = new FieldProperties(_currentList.Fields.GetFieldByInternalName(staticName));
                 Fields.Add(field);
             }
             catch (Exception xe)
@@ -687,8 +682,7 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
             try
             {
                 // The trailing false passes personal view = false, so the view is public.
-                SPView tmp = _currentList.Views.Add(viewName, viewFields, query, rowLimit, paged, isDefault, type, false);
-                view = new ViewProperties(tmp);
+                view = new ViewProperties(_currentList.Views.Add(viewName, viewFields, query, rowLimit, paged, isDefault, type, false));
                 Views.Add(view);
             }
             catch (Exception xe)

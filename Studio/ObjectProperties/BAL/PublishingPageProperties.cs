@@ -208,7 +208,7 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
                         break;
                     case "Microsoft.SharePoint.Publishing.WebControls.SummaryLinkWebPart":
                         var slwp = new Microsoft.SharePoint.Publishing.WebControls.SummaryLinkWebPart();
-                        wp = (Microsoft.SharePoint.WebPartPages.WebPart)slwp;
+                        wp = slwp;
                         wp.Title = title;
                         mgr.AddWebPart(slwp, zoneId, zoneIndex);
                         break;

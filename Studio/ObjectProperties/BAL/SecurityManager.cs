@@ -146,8 +146,7 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
                                     // destination is first created from the source definition.
                                     if (!ExistsRoleDefinition(destinationWeb, sourceRoleDefinition.Name))
                                     {
-                                        SPRoleDefinition newRoleDefinition = new SPRoleDefinition(sourceRoleDefinition);
-                                        destinationWeb.RoleDefinitions.Add(newRoleDefinition);
+                                        destinationWeb.RoleDefinitions.Add(new SPRoleDefinition(sourceRoleDefinition));
                                     }
                                     SPRoleDefinition destinationRoleDefinition = destinationWeb.RoleDefinitions[sourceRoleDefinition.Name];
                                     if (destinationRoleDefinition.Type != SPRoleType.Administrator)

@@ -688,8 +688,7 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
                 // Adding a group with a name that already exists would throw, so this runs only
                 // after the lookup has failed.
                 _currentWeb.SiteGroups.Add(name, owner, defaultUser, description);
-                SPGroup spGroup = _currentWeb.SiteGroups[name];
-                groupProperties = new GroupProperties(spGroup);
+                groupProperties = new GroupProperties(_currentWeb.SiteGroups[name]);
             }
             Groups.Add(groupProperties);
             Log.WriteElementCreated("Group");
@@ -984,11 +983,10 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
         private WebProperties CreateWeb(string url, string title, string description, uint localeID, string webTemplate, bool useUniquePermissions)
         {
             Log.WriteElementCreating("Web");
-            WebProperties webProperties = null;
             // The returned model holds the new subweb as its site for the Update that follows, so
             // it stays open.
             SPWeb web = _currentWeb.Webs.Add(url, title, description, localeID, webTemplate, useUniquePermissions, false);
-            webProperties = new WebProperties(web);
+            WebProperties webProperties = new WebProperties(web);
             Webs.Add(webProperties);
             Log.WriteElementCreated("Web");
             return webProperties;
