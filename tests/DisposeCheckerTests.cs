@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Studio.Tests
 {
-    // The Dispose Checker job through its screen: the screen starts the analyzer stand-in found in
+    // The Dispose Checker through its screen: the screen starts the analyzer stand-in found in
     // SPDisposeChecker/ beside the test runner, on tiny assemblies built here at run time.
     public class DisposeCheckerTests : IDisposable
     {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Studio.Tests
 {
-    // Job 6: a site's structure exported to an XML file, imported back and applied to another site.
+    // A site's structure exported to an XML file, imported back and applied to another site.
     public class SerializerTests
     {
         private readonly string _file = Path.Combine(Path.GetTempPath(), "job-" + Guid.NewGuid().ToString("N") + ".xml");

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Studio.Tests
 {
-    // Job 5: a site's structure snapshotted with new WebProperties(web) and applied to another site
+    // A site's structure snapshotted with new WebProperties(web) and applied to another site
     // with Update, on the farm of SiteStructureFarm.xml (a source, an empty target and an old target
     // whose URL has a capital letter).
     public class WebPropertiesTests
