@@ -195,28 +195,24 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
                 switch (type)
                 {
                     case "Microsoft.SharePoint.WebPartPages.ContentEditorWebPart":
-                        var cewp = new Microsoft.SharePoint.WebPartPages.ContentEditorWebPart();
-                        wp = cewp;
+                        wp = new Microsoft.SharePoint.WebPartPages.ContentEditorWebPart();
                         wp.Title = title;
-                        mgr.AddWebPart(cewp, zoneId, zoneIndex);
+                        mgr.AddWebPart(wp, zoneId, zoneIndex);
                         break;
                     case "Microsoft.SharePoint.WebPartPages.ImageWebPart":
-                        var iwp = new ImageWebPart();
-                        wp = iwp;
+                        wp = new ImageWebPart();
                         wp.Title = title;
-                        mgr.AddWebPart(iwp, zoneId, zoneIndex);
+                        mgr.AddWebPart(wp, zoneId, zoneIndex);
                         break;
                     case "Microsoft.SharePoint.Publishing.WebControls.SummaryLinkWebPart":
-                        var slwp = new Microsoft.SharePoint.Publishing.WebControls.SummaryLinkWebPart();
-                        wp = slwp;
+                        wp = new Microsoft.SharePoint.Publishing.WebControls.SummaryLinkWebPart();
                         wp.Title = title;
-                        mgr.AddWebPart(slwp, zoneId, zoneIndex);
+                        mgr.AddWebPart(wp, zoneId, zoneIndex);
                         break;
                     default:
-                        var otherwp = (Microsoft.SharePoint.WebPartPages.WebPart)System.Activator.CreateInstance(Type.GetType(fullTypeString));
-                        wp = otherwp;
+                        wp = (Microsoft.SharePoint.WebPartPages.WebPart)System.Activator.CreateInstance(Type.GetType(fullTypeString));
                         wp.Title = title;
-                        mgr.AddWebPart(otherwp, zoneId, zoneIndex);
+                        mgr.AddWebPart(wp, zoneId, zoneIndex);
                         break;
                 }
                 mgr.Web.Dispose();

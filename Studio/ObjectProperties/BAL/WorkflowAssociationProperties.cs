@@ -35,10 +35,9 @@ namespace RENLAVO.SharePoint.RADStudio.ObjectProperties.BAL
         public string ModificationUrl = string.Empty;
         public string Name = string.Empty;
         /// <summary>
-        /// Zero means no permissions, the empty value of the flags enum, until the association is
-        /// loaded.
+        /// No permissions until the association is loaded.
         /// </summary>
-        public SPBasePermissions PermissionsManual = 0;
+        public SPBasePermissions PermissionsManual = SPBasePermissions.EmptyMask;
         public bool SiteOverQuota = false;
         public bool StatusColumn = false;
         public string StatusUrl = string.Empty;
